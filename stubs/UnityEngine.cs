@@ -325,10 +325,8 @@ namespace UnityEngine.AI
 
         private void Update()
         {
-            float step = speed * Time.deltaTime;
-            transform.position = remainingDistance <= step
-                ? destination
-                : transform.position + (destination - transform.position) * (step / remainingDistance);
+            float step = speed * Time.deltaTime, left = remainingDistance;
+            transform.position = left <= step ? destination : transform.position + (destination - transform.position) * (step / left);
         }
     }
 }
