@@ -183,7 +183,7 @@ public class Orc : MonoBehaviour
         while (gradualDissolve < 0.1f)
         {
             hapticFactor += 5;
-            Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+            Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
 
             gradualDissolve *= 1.025f;
             surface.GetPropertyBlock(propBlock);
@@ -218,7 +218,7 @@ public class Orc : MonoBehaviour
         while (gradualDissolve < 0.55f)
         {
             hapticFactor += 5;
-            Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+            Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
 
             gradualDissolve *= 1.025f;
             surface.GetPropertyBlock(propBlock);
@@ -267,7 +267,7 @@ public class Orc : MonoBehaviour
             if (hit)
             {
                 hapticFactor += 50;
-                Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+                Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
             }
             teleportationDissolve *= 1.02f;
             surface.GetPropertyBlock(propBlock);

@@ -176,7 +176,7 @@ public class Pegator : MonoBehaviour
         while (gradualDissolve < dissolveLimit)
         {
             hapticFactor += 5;
-            Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+            Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
             gradualDissolve *= 1.025f;
             surface.GetPropertyBlock(propBlock);
             propBlock.SetFloat("_SliceAmount", gradualDissolve);
@@ -211,7 +211,7 @@ public class Pegator : MonoBehaviour
         while (gradualDissolve < 0.55f)
         {
             hapticFactor += 5;
-            Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+            Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
 
             gradualDissolve *= 1.025f;
             surface.GetPropertyBlock(propBlock);
@@ -259,7 +259,7 @@ public class Pegator : MonoBehaviour
         {
             if (hit) {
                 hapticFactor += 25;
-                Util.ForEach(hands, i => i.TriggerHapticPulse(hapticFactor));
+                Util.ForEach(hands, hand => hand.TriggerHapticPulse(hapticFactor));
                 teleportationDissolve *= 1.01f;
             } else
                 teleportationDissolve *= 1.02f;
